@@ -56,6 +56,19 @@ namespace MELRATIA
         }
         #endregion //Public Members
 
+        #region Public Enums
+        /// <summary>
+        /// Commands of the main window, under the codes they have in TListCommand.
+        /// </summary>
+        public enum _USBC
+        {
+            COMMAND_INFO = TListCommand.cmdTestPribor,
+            COMMAND_READ_MEAS = TListCommand.cmdReadListZamer,
+            COMMAND_READ_BLOCK = TListCommand.cmdReadData,
+            COMMAND_CLEAR_MEAS = TListCommand.cmdClearData
+        }
+        #endregion //Public Enums
+
         #region Public Structs
         public struct InfoAfch
         {
