@@ -92,6 +92,7 @@ namespace MELRATIA
 			this.btnAfch.TabIndex = 6;
 			this.btnAfch.Text = "АЧХ";
 			this.btnAfch.UseVisualStyleBackColor = true;
+			this.btnAfch.Click += new System.EventHandler(this.btnAfch_Click);
 			// 
 			// btnAch
 			// 
@@ -101,6 +102,7 @@ namespace MELRATIA
 			this.btnAch.TabIndex = 7;
 			this.btnAch.Text = "АХ";
 			this.btnAch.UseVisualStyleBackColor = true;
+			this.btnAch.Click += new System.EventHandler(this.btnAch_Click);
 			// 
 			// btnFram
 			// 
@@ -110,6 +112,7 @@ namespace MELRATIA
 			this.btnFram.TabIndex = 8;
 			this.btnFram.Text = "FRAM";
 			this.btnFram.UseVisualStyleBackColor = true;
+			this.btnFram.Click += new System.EventHandler(this.btnFram_Click);
 			// 
 			// btnWriteDevNum
 			// 
@@ -119,6 +122,7 @@ namespace MELRATIA
 			this.btnWriteDevNum.TabIndex = 11;
 			this.btnWriteDevNum.Text = "Изменить № прибора";
 			this.btnWriteDevNum.UseVisualStyleBackColor = true;
+			this.btnWriteDevNum.Click += new System.EventHandler(this.btnWriteDevNum_Click);
 			// 
 			// btnDownloadAFCh
 			// 
@@ -128,6 +132,7 @@ namespace MELRATIA
 			this.btnDownloadAFCh.TabIndex = 16;
 			this.btnDownloadAFCh.Text = "Скачать";
 			this.btnDownloadAFCh.UseVisualStyleBackColor = true;
+			this.btnDownloadAFCh.Click += new System.EventHandler(this.btnDownloadAFCh_Click);
 			// 
 			// btnDownloadACh
 			// 
@@ -137,6 +142,7 @@ namespace MELRATIA
 			this.btnDownloadACh.TabIndex = 17;
 			this.btnDownloadACh.Text = "Скачать";
 			this.btnDownloadACh.UseVisualStyleBackColor = true;
+			this.btnDownloadACh.Click += new System.EventHandler(this.btnDownloadACh_Click);
 			// 
 			// btnInfo
 			// 
@@ -146,6 +152,7 @@ namespace MELRATIA
 			this.btnInfo.TabIndex = 18;
 			this.btnInfo.Text = "Информация о приборе";
 			this.btnInfo.UseVisualStyleBackColor = true;
+			this.btnInfo.Click += new System.EventHandler(this.btnInfo_Click);
 			// 
 			// grBoxTest
 			// 

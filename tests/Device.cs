@@ -77,11 +77,17 @@ namespace MELRATIA.Tests
         }
 
         /// <summary>
-        /// Runs a click handler of the form's own.
+        /// Raises an event through the control's own On method, so that the handlers the form joins
+        /// to it run.
         /// </summary>
-        public static void Click(Form form, string handler)
+        public static void Raise(Control control, string method, EventArgs e)
         {
-            form.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, EventArgs.Empty });
+            control.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
+        }
+
+        public static void Click(Form form, string button)
+        {
+            Raise(Field<Control>(form, button), "OnClick", EventArgs.Empty);
         }
 
         public static string Log(Form form)

@@ -19,7 +19,7 @@ namespace MELRATIA.Tests
                 File.WriteAllBytes(fileName, firmware);
             Device.Replay(answer);
             Device.Field<TextBox>(form, "txtBoxFile").Text = fileName;
-            Assert.Equal(messages, Device.Messages(() => Device.Click(form, "btnUpdate_Click")));
+            Assert.Equal(messages, Device.Messages(() => Device.Click(form, "btnUpdate")));
             return firmware;
         }
 

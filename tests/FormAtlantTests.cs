@@ -61,15 +61,15 @@ namespace MELRATIA.Tests
             return new[] { CountFrame(frames.Count, 512) }.Concat(frames).ToArray();
         }
 
-        static string ReadData(string type, byte[] measurement)
+        static string ReadData(string type, byte[][] transfers)
         {
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-            Device.Replay(Blocks(measurement));
+            Device.Replay(transfers);
             using (var form = new FormAtlant())
             {
                 Device.Field<TextBox>(form, "txtBoxType").Text = type;
                 Device.Field<TextBox>(form, "txtBoxID").Text = "513";
-                Device.Click(form, "btnReadData_Click");
+                Device.Click(form, "btnReadData");
                 return Device.Log(form);
             }
         }
@@ -80,7 +80,7 @@ namespace MELRATIA.Tests
             Device.Replay(InfoFrame(48));
             using (var form = new FormAtlant())
             {
-                Device.Click(form, "btnInfo_Click");
+                Device.Click(form, "btnInfo");
                 string log = Device.Log(form);
                 Assert.Contains("Device type: 7", log);
                 Assert.Contains("Device №: 12345", log);
@@ -96,13 +96,13 @@ namespace MELRATIA.Tests
             Device.Replay(InfoFrame(47));
             using (var form = new FormAtlant())
             {
-                Device.Click(form, "btnInfo_Click");
+                Device.Click(form, "btnInfo");
                 Assert.Contains("Во время получения информации, произошла ошибка", Device.Log(form));
             }
             Device.Absent();
             using (var form = new FormAtlant())
             {
-                Device.Click(form, "btnInfo_Click");
+                Device.Click(form, "btnInfo");
                 Assert.Contains("Прибор не отвечает", Device.Log(form));
             }
         }
@@ -115,7 +115,7 @@ namespace MELRATIA.Tests
                 Device.Frame(71, 69, 5, Device.Le16(6, 2, 1)));
             using (var form = new FormAtlant())
             {
-                Device.Click(form, "btnReadListZamer_Click");
+                Device.Click(form, "btnReadListZamer");
                 string log = Device.Log(form);
                 Assert.Contains("Количество замеров = 2", log);
                 Assert.Contains("  ID = 5\r\n  Number = 1\r\n  Types = 13 (RMS Spectr Exc )".Replace("\r\n", Environment.NewLine), log);
@@ -127,7 +127,7 @@ namespace MELRATIA.Tests
         [Fact]
         public void ReadDataDecodesTheMeasurement()
         {
-            string log = ReadData("15", Measurement(-1));
+            string log = ReadData("15", Blocks(Measurement(-1)));
             Assert.Contains("Количество блоков = 10", log);
             Assert.Contains("ID = 513(№ 2 - 1)", log);
             Assert.Contains("Types = 15 (RMS Signal Spectr Exc )", log);
@@ -140,19 +140,22 @@ namespace MELRATIA.Tests
         }
 
         [Fact]
-        public void ReadDataSkipsOnlyThePartWhoseCrcIsWrong()
+        public void ReadDataSkipsAPartWhoseCrcIsWrongAndAMeasurementShortOfBlocks()
         {
-            string log = ReadData("15", Measurement(2));
+            string log = ReadData("15", Blocks(Measurement(2)));
             Assert.Contains("Spectr - CRC не совпадает!", log);
             Assert.DoesNotContain("Point0", log);
             Assert.Contains("RMS = 1.5", log);
             Assert.Contains("EXC = 2.25", log);
+            log = ReadData("15", Blocks(Measurement(-1)).Take(10).ToArray());
+            Assert.Contains("Блок № 10" + Environment.NewLine + "  Произошла ошибка", log);
+            Assert.DoesNotContain("ID = ", log);
         }
 
         [Fact]
         public void ReadDataRefusesATypeThatIsNotANumber()
         {
-            string log = ReadData("RMS", Measurement(-1));
+            string log = ReadData("RMS", Blocks(Measurement(-1)));
             Assert.Contains("Введите корректный тип", log);
             Assert.Empty(Device.Sent());
         }
@@ -163,9 +166,9 @@ namespace MELRATIA.Tests
             Device.Replay();
             using (var form = new FormAtlant())
             {
-                Device.Click(form, "btnClearData_Click");
+                Device.Click(form, "btnClearData");
                 Assert.Contains("Успешно", Device.Log(form));
-                Device.Click(form, "btnClear_Click");
+                Device.Click(form, "btnClear");
                 Assert.Equal("", Device.Log(form));
             }
             Assert.Equal(new[] { "56 43 23 0C 00 00 00 00 00 00 00 00 A9 5C" }, Device.Sent());
