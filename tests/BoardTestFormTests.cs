@@ -11,8 +11,6 @@ namespace MELRATIA.Tests
 {
     public class BoardTestFormTests
     {
-        static readonly byte[] Acknowledgement = { 86, 67, 95, 68, 82, 66, 86, 73, 66, 82, 79, 95, 49, 46, 48, 95, 79, 75, 0, 0 };
-
         /// <summary>
         /// Chooses a new export folder, closes the window and opens it again from the saved settings.
         /// </summary>
@@ -126,7 +124,7 @@ namespace MELRATIA.Tests
         [Fact]
         public void FramLogsTheAnswerOrItsAbsence()
         {
-            Device.Replay(Acknowledgement);
+            Device.Replay(Device.Acknowledgement);
             using (var form = new BoardTestForm())
             {
                 Device.Click(form, "btnFram");
@@ -143,29 +141,18 @@ namespace MELRATIA.Tests
         }
 
         [Fact]
-        public void WriteDevNumSendsTheNumberInTwoHalves()
+        public void WriteDevNumRefusesTextAndSendsANumberInTwoHalves()
         {
-            Device.Replay(Acknowledgement);
-            using (var form = new BoardTestForm())
-            {
-                Device.Field<TextBox>(form, "tbBoardName").Text = "70000";
-                Device.Click(form, "btnWriteDevNum");
-                Assert.Equal("Успешно" + Environment.NewLine, Device.Log(form));
-            }
-            Assert.Equal(new[] { "56 43 23 1B 70 11 01 00 00 00 00 00 C9 77" }, Device.Sent());
-        }
-
-        [Fact]
-        public void WriteDevNumRefusesANumberThatIsNotOne()
-        {
-            Device.Replay(Acknowledgement);
+            Device.Replay(Device.Acknowledgement);
             using (var form = new BoardTestForm())
             {
                 Device.Field<TextBox>(form, "tbBoardName").Text = "Плата 1";
                 Device.Click(form, "btnWriteDevNum");
-                Assert.Equal("Введите корректный номер" + Environment.NewLine, Device.Log(form));
+                Device.Field<TextBox>(form, "tbBoardName").Text = "70000";
+                Device.Click(form, "btnWriteDevNum");
+                Assert.Equal(string.Join(Environment.NewLine, "Введите корректный номер", "Успешно", ""), Device.Log(form));
             }
-            Assert.Empty(Device.Sent());
+            Assert.Equal(new[] { "56 43 23 1B 70 11 01 00 00 00 00 00 C9 77" }, Device.Sent());
         }
     }
 }

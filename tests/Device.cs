@@ -19,6 +19,11 @@ namespace MELRATIA.Tests
         static string _sent;
 
         /// <summary>
+        /// The 20-byte acknowledgement whose first 18 bytes AnswerOk checks.
+        /// </summary>
+        public static readonly byte[] Acknowledgement = { 86, 67, 95, 68, 82, 66, 86, 73, 66, 82, 79, 95, 49, 46, 48, 95, 79, 75, 0, 0 };
+
+        /// <summary>
         /// Writes what the device sends, one transfer a hex line, and starts a fresh sent file.
         /// </summary>
         public static void Replay(params byte[][] transfers)

@@ -7,11 +7,6 @@ namespace MELRATIA.Tests
 {
     public class FirmwareFormTests
     {
-        /// <summary>
-        /// The 20-byte acknowledgement whose first 18 bytes AnswerOk checks.
-        /// </summary>
-        static readonly byte[] Acknowledgement = { 86, 67, 95, 68, 82, 66, 86, 73, 66, 82, 79, 95, 49, 46, 48, 95, 79, 75, 0, 0 };
-
         static byte[] Update(FirmwareForm form, string fileName, byte[] answer, params string[] messages)
         {
             byte[] firmware = Enumerable.Range(0, 1100).Select(i => (byte)(i * 7)).ToArray();
@@ -31,7 +26,7 @@ namespace MELRATIA.Tests
             using (var form = new FirmwareForm())
             {
                 Device.Field<CheckBox>(form, "chkBoxVer").Checked = oldDevice;
-                byte[] firmware = Update(form, Path.GetTempFileName(), Acknowledgement, "Обновление завершено!");
+                byte[] firmware = Update(form, Path.GetTempFileName(), Device.Acknowledgement, "Обновление завершено!");
                 Assert.Equal(new[] { command,
                     Device.Hex(firmware.Take(512).ToArray()),
                     Device.Hex(firmware.Skip(512).Take(512).ToArray()),
@@ -44,9 +39,9 @@ namespace MELRATIA.Tests
         {
             using (var form = new FirmwareForm())
             {
-                Update(form, "", Acknowledgement, "Файл не выбран!");
+                Update(form, "", Device.Acknowledgement, "Файл не выбран!");
                 Assert.Empty(Device.Sent());
-                byte[] wrong = (byte[])Acknowledgement.Clone();
+                byte[] wrong = (byte[])Device.Acknowledgement.Clone();
                 wrong[17] = 0;
                 Update(form, Path.GetTempFileName(), wrong, "Прибор не отвечает!");
                 Assert.Single(Device.Sent());
