@@ -44,7 +44,7 @@ namespace MELRATIA
 			FileStream fs;
 			try
 			{
-				fs = new FileStream(FileFirmwareName, FileMode.Open);
+				fs = new FileStream(FileFirmwareName, FileMode.Open, FileAccess.Read);
 			}
 			catch (Exception ex)
 			{
@@ -99,9 +99,14 @@ namespace MELRATIA
 				MessageBox.Show("Прибор не отвечает!");
 				return;
 			}
-			// Sends the image in 512-byte blocks; its result is not checked before completion is
-			// reported.
-			usbDevice.TransferFirmware(dataArr, (int)size, 512);
+			// Sends the image in 512-byte blocks; completion is reported only when the device took
+			// every block.
+			if (!usbDevice.TransferFirmware(dataArr, (int)size, 512))
+			{
+				usbDevice.Dispose();
+				MessageBox.Show("Прибор не отвечает!");
+				return;
+			}
 			usbDevice.Dispose();
 			MessageBox.Show("Обновление завершено!");
 		}

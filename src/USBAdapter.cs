@@ -85,7 +85,7 @@ namespace MELRATIA
 				private Int32 SendCommandUSB(byte[] Buf, int count)
 					{
 						Int32 seebyte = 0;
-						// A non-zero driver result is reported as 0 bytes written; Write discards
+						// A non-zero driver result is reported as 0 bytes written; Write returns
 						// this value and adds no error message.
 						if (VCUSBWrite(Buf, count, out seebyte, _writeTimeout) != 0)
 							{
@@ -94,30 +94,30 @@ namespace MELRATIA
 						return seebyte;
 					}
 
-				public void Write(byte[] buffer, int offset, int count)
+				public int Write(byte[] buffer, int offset, int count)
 						{
 							if (!IsOpen)
 								{
 									ErrorList.Add("Port not open!");
-									return;
+									return 0;
 								}
 	
 							if (buffer == null)
 								{
 									ErrorList.Add("Argument buffer cannot be null!");
-									return;
+									return 0;
 								}
 				
 							if (offset < 0)
 								{
 									ErrorList.Add("Argument offset must be greater than 0!");
-									return;
+									return 0;
 								}
 				
 							if (count < 0)
 								{
 									ErrorList.Add("Argument count must be greater than 0!");
-									return;
+									return 0;
 								}
 				
 							// Rejects a slice that runs past the end, e.g. Length 10, offset 8,
@@ -125,7 +125,7 @@ namespace MELRATIA
 							if ((buffer.Length - offset) < count)
 								{
 									ErrorList.Add("Invalid buffer size!");
-									return;
+									return 0;
 								}
 							
 							// The driver call takes no offset, so the requested slice is copied to
@@ -134,7 +134,7 @@ namespace MELRATIA
 
 							Array.Copy(buffer, offset, writeBuffer, 0, count);
 							
-							SendCommandUSB(writeBuffer, count);
+							return SendCommandUSB(writeBuffer, count);
 				        }
 
 				public int Read(byte[] buffer, int offset, int count)

@@ -216,12 +216,11 @@ namespace MELRATIA
         }
 
         /// <summary>
-        /// Does nothing when no adapter exists.
+        /// Returns true only on a full write. Does nothing and returns false when no adapter exists.
         /// </summary>
-        public void SendPacket(byte[] packet, int len)
+        public bool SendPacket(byte[] packet, int len)
         {
-            if (_usb != null)
-                _usb.Write(packet, 0, len);
+            return (_usb != null) && (_usb.Write(packet, 0, len) == len);
         }
 
         /// <summary>
@@ -364,7 +363,7 @@ namespace MELRATIA
           
             try
             {
-                _usb.Write(transmitBufferCommand, 0, size);
+                if (_usb.Write(transmitBufferCommand, 0, size) != size) return false;
             }
             catch { return false; }
 
@@ -530,9 +529,10 @@ namespace MELRATIA
         /// Sends firmware in pieces of packageSize bytes, with a shorter last piece. For example,
         /// 1000 bytes in pieces of 256 go as 256, 256, 256 and 232. The offset is dwBuffSize -
         /// rmnFirmware. packageSize must be positive, or the loop never ends, and dwBuffSize must
-        /// not exceed firmware.Length.
+        /// not exceed firmware.Length. Stops at the first piece the device does not take and
+        /// returns false.
         /// </summary>
-        public void TransferFirmware(byte[] firmware, int dwBuffSize, int packageSize)
+        public bool TransferFirmware(byte[] firmware, int dwBuffSize, int packageSize)
         {
             int rmnFirmware = dwBuffSize;
             while (rmnFirmware > 0)
@@ -544,9 +544,11 @@ namespace MELRATIA
                     numByte = packageSize;
                 byte[] temp = new byte[numByte];
                 for (int i = 0; i < numByte; i++) temp[i] = firmware[i + (dwBuffSize - rmnFirmware)];
-                SendPacket(temp, numByte);
+                if (!SendPacket(temp, numByte))
+                    return false;
                 rmnFirmware -= numByte;
             }
+            return true;
         }
 
         /// <summary>
@@ -893,7 +895,8 @@ namespace MELRATIA
 
         /// <summary>
         /// Bit i of chEnabled enables channel i. Each enabled channel sends 192 bytes, which is 12
-        /// points of 16 bytes. For example, 0x05 selects channels 0 and 2 and reads 384 bytes.
+        /// points of 16 bytes. For example, 0x05 selects channels 0 and 2 and reads 384 bytes. With
+        /// no channel enabled nothing is read and no file is written.
         /// </summary>
         public void ReadAfch(int chEnabled)
         {
@@ -901,6 +904,8 @@ namespace MELRATIA
             for (int i = 0; i < Adc12ChCount; i++)
                 if ((chEnabled & (1 << i)) != 0)
                     list.Add(i);
+            if (list.Count == 0)
+                return;
 
             byte[] temp = new byte[512];
             int size = list.Count * 192;

@@ -37,6 +37,22 @@ namespace MELRATIA.Tests
             Environment.SetEnvironmentVariable("VCUSB_SENT", _sent);
         }
 
+        /// <summary>
+        /// Runs the action with a device that takes only count writes and fails the rest.
+        /// </summary>
+        public static void TakingWrites(int count, Action action)
+        {
+            Environment.SetEnvironmentVariable("VCUSB_WRITES", count.ToString());
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("VCUSB_WRITES", null);
+            }
+        }
+
         public static void Absent()
         {
             Environment.SetEnvironmentVariable("VCUSB_DEVICE", null);

@@ -35,7 +35,7 @@ namespace MELRATIA.Tests
         }
 
         [Fact]
-        public void UpdateRefusesWithoutAFileOrAnAcknowledgement()
+        public void UpdateRefusesWithoutAFileOrAnAcknowledgementAndFailsWhenTheDeviceStopsTakingIt()
         {
             using (var form = new FirmwareForm())
             {
@@ -45,6 +45,8 @@ namespace MELRATIA.Tests
                 wrong[17] = 0;
                 Update(form, Path.GetTempFileName(), wrong, "Прибор не отвечает!");
                 Assert.Single(Device.Sent());
+                Device.TakingWrites(2, () => Update(form, Path.GetTempFileName(), Device.Acknowledgement, "Прибор не отвечает!"));
+                Assert.Equal(2, Device.Sent().Length);
             }
         }
     }

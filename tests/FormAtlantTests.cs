@@ -161,9 +161,16 @@ namespace MELRATIA.Tests
         }
 
         [Fact]
-        public void ClearErasesOnTheDeviceAndClearLogEmptiesTheLog()
+        public void ClearErasesOnTheDeviceOrTellsItDidNotAndClearLogEmptiesTheLog()
         {
             Device.Replay();
+            using (var form = new FormAtlant())
+            {
+                Device.TakingWrites(0, () => Device.Click(form, "btnClearData"));
+                Assert.Contains("Прибор не отвечает", Device.Log(form));
+                Assert.DoesNotContain("Успешно", Device.Log(form));
+            }
+            Assert.Empty(Device.Sent());
             using (var form = new FormAtlant())
             {
                 Device.Click(form, "btnClearData");

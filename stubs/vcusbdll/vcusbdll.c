@@ -3,6 +3,8 @@
  * It replays a device from the file named by VCUSB_DEVICE, one transfer a line
  * as hex bytes (spaces allowed; blank lines and lines starting with # skipped),
  * and appends each written buffer as one hex line to the file named by VCUSB_SENT.
+ * When VCUSB_WRITES holds a number, the device takes that many writes after
+ * VCUSBInit and fails the rest, as one that stops answering.
  */
 #include <stdio.h>
 #include <stdlib.h>
@@ -10,10 +12,12 @@
 #include <ctype.h>
 
 static FILE *device;
+static int writes;
 
 int VCUSBInit(void)
 {
 	const char *name = getenv("VCUSB_DEVICE");
+	writes = 0;
 	if (device)
 		fclose(device);
 	device = name ? fopen(name, "r") : NULL;
@@ -57,6 +61,10 @@ int VCUSBRead(unsigned char *pBuffer, int cbBuffer, int *cbRead, int uTimeout)
 int VCUSBWrite(unsigned char *pBuffer, int cbBuffer, int *cbWritten, int uTimeout)
 {
 	const char *name = getenv("VCUSB_SENT");
+	const char *limit = getenv("VCUSB_WRITES");
+	*cbWritten = 0;
+	if (limit && *limit && writes++ >= atoi(limit))
+		return 1;
 	if (name)
 	{
 		FILE *sent = fopen(name, "a");
