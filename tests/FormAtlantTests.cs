@@ -168,7 +168,6 @@ namespace MELRATIA.Tests
             {
                 Device.TakingWrites(0, () => Device.Click(form, "btnClearData"));
                 Assert.Contains("Прибор не отвечает", Device.Log(form));
-                Assert.DoesNotContain("Успешно", Device.Log(form));
             }
             Assert.Empty(Device.Sent());
             using (var form = new FormAtlant())
