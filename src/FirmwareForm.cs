@@ -87,7 +87,7 @@ namespace MELRATIA
 			}
 			// The device must accept the start command and its answer before any firmware bytes
 			// are sent; each failure disposes the device and stops.
-			if (!usbDevice.SendUsbCommand(0x13, size1, size2, crc, timeout))
+			if (!usbDevice.SendUsbCommand((int)TListCommand.cmdFirmwareUpgrade, size1, size2, crc, timeout))
 			{
 				usbDevice.Dispose();
 				MessageBox.Show("Прибор не отвечает!");
