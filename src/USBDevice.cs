@@ -24,14 +24,14 @@ namespace MELRATIA
         /// </summary>
         readonly int[] _volts = { 1, 2, 3, 5, 8, 10, 15, 20, 25, 50, 100, 200, 300, 500, 700, 900, 1000, 1100, 1200, 1300, 1400 };
 
-        private ushort[] _middleLine = new ushort[8];
-        private ushort[] _kSensor = new ushort[8];
+        private ushort[] _middleLine = new ushort[Adc12ChCount];
+        private ushort[] _kSensor = new ushort[Adc12ChCount];
         /// <summary>
         /// Indexed [channel, point]. Eight points are stored, but only the first six are exported.
         /// </summary>
-        private ushort[,] _calibreRms = new ushort[8, 8];
-        private ushort[,] _calibreMax = new ushort[8, 8];
-        private ushort[,] _calibreMin = new ushort[8, 8];
+        private ushort[,] _calibreRms = new ushort[Adc12ChCount, NumPoint];
+        private ushort[,] _calibreMax = new ushort[Adc12ChCount, NumPoint];
+        private ushort[,] _calibreMin = new ushort[Adc12ChCount, NumPoint];
 
         public string SelectedPath = @"c:\Test";
         public string FileNameAFCh = "afch";
@@ -112,8 +112,7 @@ namespace MELRATIA
 
         private const int Adc12ChCount = 8;
         /// <summary>
-        /// Bytes per sweep point (four floats). The value 16 also serves as the hex radix in
-        /// SendUsbCommand and as the byte size of the middle-line and coefficient blocks (8 x 2).
+        /// Bytes per sweep point (four floats).
         /// </summary>
         private const int AfchSize = 16;
         private const int NumPoint = 8;
@@ -296,69 +295,69 @@ namespace MELRATIA
             // order.
             if (IsNewFormat)
             {
-                // AfchSize is 16 here, so it serves as the hex radix. Each parameter is turned
-                // into hex, padded to four digits, and split into a high and a low byte.
-                hexStr = Convert.ToString(par1, AfchSize);
+                // Each parameter is turned into hex, padded to four digits, and split into a high
+                // and a low byte.
+                hexStr = Convert.ToString(par1, 16);
                 for (int i = hexStr.Length; i < 4; i++)
                     hexStr = "0" + hexStr;
-                transmitBufferCommand[5] = Convert.ToByte(hexStr.Substring(0, 2), AfchSize);
-                transmitBufferCommand[4] = Convert.ToByte(hexStr.Substring(2, 2), AfchSize);
+                transmitBufferCommand[5] = Convert.ToByte(hexStr.Substring(0, 2), 16);
+                transmitBufferCommand[4] = Convert.ToByte(hexStr.Substring(2, 2), 16);
 
-                hexStr = Convert.ToString(par2, AfchSize);
+                hexStr = Convert.ToString(par2, 16);
                 for (int i = hexStr.Length; i < 4; i++)
                     hexStr = "0" + hexStr;
-                transmitBufferCommand[7] = Convert.ToByte(hexStr.Substring(0, 2), AfchSize);
-                transmitBufferCommand[6] = Convert.ToByte(hexStr.Substring(2, 2), AfchSize);
+                transmitBufferCommand[7] = Convert.ToByte(hexStr.Substring(0, 2), 16);
+                transmitBufferCommand[6] = Convert.ToByte(hexStr.Substring(2, 2), 16);
 
-                hexStr = Convert.ToString(par3, AfchSize);
+                hexStr = Convert.ToString(par3, 16);
                 for (int i = hexStr.Length; i < 4; i++)
                     hexStr = "0" + hexStr;
-                transmitBufferCommand[9] = Convert.ToByte(hexStr.Substring(0, 2), AfchSize);
-                transmitBufferCommand[8] = Convert.ToByte(hexStr.Substring(2, 2), AfchSize);
+                transmitBufferCommand[9] = Convert.ToByte(hexStr.Substring(0, 2), 16);
+                transmitBufferCommand[8] = Convert.ToByte(hexStr.Substring(2, 2), 16);
 
-                hexStr = Convert.ToString(par4, AfchSize);
+                hexStr = Convert.ToString(par4, 16);
                 for (int i = hexStr.Length; i < 4; i++)
                     hexStr = "0" + hexStr;
-                transmitBufferCommand[11] = Convert.ToByte(hexStr.Substring(0, 2), AfchSize);
-                transmitBufferCommand[10] = Convert.ToByte(hexStr.Substring(2, 2), AfchSize);
+                transmitBufferCommand[11] = Convert.ToByte(hexStr.Substring(0, 2), 16);
+                transmitBufferCommand[10] = Convert.ToByte(hexStr.Substring(2, 2), 16);
 
-                hexStr = Convert.ToString(CalcCRC(transmitBufferCommand, 12), AfchSize);
+                hexStr = Convert.ToString(CalcCRC(transmitBufferCommand, 12), 16);
                 for (int i = hexStr.Length; i < 4; i++)
                     hexStr = "0" + hexStr;
-                transmitBufferCommand[13] = Convert.ToByte(hexStr.Substring(0, 2), AfchSize);
-                transmitBufferCommand[12] = Convert.ToByte(hexStr.Substring(2, 2), AfchSize);
+                transmitBufferCommand[13] = Convert.ToByte(hexStr.Substring(0, 2), 16);
+                transmitBufferCommand[12] = Convert.ToByte(hexStr.Substring(2, 2), 16);
             }
             else
             {
-                hexStr = Convert.ToString(par1, AfchSize);
+                hexStr = Convert.ToString(par1, 16);
                 for (int i = hexStr.Length; i < 4; i++)
                     hexStr = "0" + hexStr;
-                transmitBufferCommand[4] = Convert.ToByte(hexStr.Substring(0, 2), AfchSize);
-                transmitBufferCommand[5] = Convert.ToByte(hexStr.Substring(2, 2), AfchSize);
+                transmitBufferCommand[4] = Convert.ToByte(hexStr.Substring(0, 2), 16);
+                transmitBufferCommand[5] = Convert.ToByte(hexStr.Substring(2, 2), 16);
 
-                hexStr = Convert.ToString(par2, AfchSize);
+                hexStr = Convert.ToString(par2, 16);
                 for (int i = hexStr.Length; i < 4; i++)
                     hexStr = "0" + hexStr;
-                transmitBufferCommand[6] = Convert.ToByte(hexStr.Substring(0, 2), AfchSize);
-                transmitBufferCommand[7] = Convert.ToByte(hexStr.Substring(2, 2), AfchSize);
+                transmitBufferCommand[6] = Convert.ToByte(hexStr.Substring(0, 2), 16);
+                transmitBufferCommand[7] = Convert.ToByte(hexStr.Substring(2, 2), 16);
 
-                hexStr = Convert.ToString(par3, AfchSize);
+                hexStr = Convert.ToString(par3, 16);
                 for (int i = hexStr.Length; i < 4; i++)
                     hexStr = "0" + hexStr;
-                transmitBufferCommand[8] = Convert.ToByte(hexStr.Substring(0, 2), AfchSize);
-                transmitBufferCommand[9] = Convert.ToByte(hexStr.Substring(2, 2), AfchSize);
+                transmitBufferCommand[8] = Convert.ToByte(hexStr.Substring(0, 2), 16);
+                transmitBufferCommand[9] = Convert.ToByte(hexStr.Substring(2, 2), 16);
 
-                hexStr = Convert.ToString(par4, AfchSize);
+                hexStr = Convert.ToString(par4, 16);
                 for (int i = hexStr.Length; i < 4; i++)
                     hexStr = "0" + hexStr;
-                transmitBufferCommand[10] = Convert.ToByte(hexStr.Substring(0, 2), AfchSize);
-                transmitBufferCommand[11] = Convert.ToByte(hexStr.Substring(2, 2), AfchSize);
+                transmitBufferCommand[10] = Convert.ToByte(hexStr.Substring(0, 2), 16);
+                transmitBufferCommand[11] = Convert.ToByte(hexStr.Substring(2, 2), 16);
 
-                hexStr = Convert.ToString(CalcCRC(transmitBufferCommand, 12), AfchSize);
+                hexStr = Convert.ToString(CalcCRC(transmitBufferCommand, 12), 16);
                 for (int i = hexStr.Length; i < 4; i++)
                     hexStr = "0" + hexStr;
-                transmitBufferCommand[12] = Convert.ToByte(hexStr.Substring(0, 2), AfchSize);
-                transmitBufferCommand[13] = Convert.ToByte(hexStr.Substring(2, 2), AfchSize);
+                transmitBufferCommand[12] = Convert.ToByte(hexStr.Substring(0, 2), 16);
+                transmitBufferCommand[13] = Convert.ToByte(hexStr.Substring(2, 2), 16);
             }
           
             try
@@ -1106,7 +1105,7 @@ namespace MELRATIA
             int offset = 0;
             for (int i = 0; i < Adc12ChCount; i++)
             {
-                for (int j = 0; j < Adc12ChCount; j++)
+                for (int j = 0; j < NumPoint; j++)
                 {
                     _calibreRms[i, j] = BitConverter.ToUInt16(packeges.ToArray(), offset);
                     offset += 2;
@@ -1140,7 +1139,7 @@ namespace MELRATIA
             int offset = 0;
             for (int i = 0; i < Adc12ChCount; i++)
             {
-                for (int j = 0; j < Adc12ChCount; j++)
+                for (int j = 0; j < NumPoint; j++)
                 {
                     _calibreMax[i, j] = BitConverter.ToUInt16(packeges.ToArray(), offset);
                     offset += 2;
@@ -1175,7 +1174,7 @@ namespace MELRATIA
             int offset = 0;
             for (int i = 0; i < Adc12ChCount; i++)
             {
-                for (int j = 0; j < Adc12ChCount; j++)
+                for (int j = 0; j < NumPoint; j++)
                 {
                     _calibreMin[i, j] = BitConverter.ToUInt16(packeges.ToArray(), offset);
                     offset += 2;
@@ -1246,7 +1245,7 @@ namespace MELRATIA
                 }
             }
 
-            int size = AfchSize;
+            int size = Adc12ChCount * 2;
             if (receCnt != size)
                 return;
             byte[] middleLines = new byte[size];
@@ -1260,7 +1259,7 @@ namespace MELRATIA
             // The device sends blocks in a fixed order: middle lines (16 bytes), RMS (128), max
             // (128), min (128), then sensor coefficients (16). Reading them in another order would
             // put data into the wrong table. 8 channels x 8 points x 2 bytes = 128.
-            size = Adc12ChCount * 8 * 2;
+            size = Adc12ChCount * NumPoint * 2;
             byte[] calibreRms = new byte[size];
             int remainignBytes = 0;
             while (remainignBytes < size)
@@ -1276,16 +1275,16 @@ namespace MELRATIA
             }
 
             int offset = 0;
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < Adc12ChCount; i++)
             {
-                for (int j = 0; j < 8; j++)
+                for (int j = 0; j < NumPoint; j++)
                 {
                     _calibreRms[i, j] = BitConverter.ToUInt16(calibreRms, offset);
                     offset += 2;
                 }
             }
 
-            size = Adc12ChCount * 8 * 2;
+            size = Adc12ChCount * NumPoint * 2;
             calibreRms = new byte[size];
             remainignBytes = 0;
             while (remainignBytes < size)
@@ -1301,16 +1300,16 @@ namespace MELRATIA
             }
 
             offset = 0;
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < Adc12ChCount; i++)
             {
-                for (int j = 0; j < 8; j++)
+                for (int j = 0; j < NumPoint; j++)
                 {
                     _calibreMax[i, j] = BitConverter.ToUInt16(calibreRms, offset);
                     offset += 2;
                 }
             }
 
-            size = Adc12ChCount * 8 * 2;
+            size = Adc12ChCount * NumPoint * 2;
             calibreRms = new byte[size];
             remainignBytes = 0;
             while (remainignBytes < size)
@@ -1326,16 +1325,16 @@ namespace MELRATIA
             }
 
             offset = 0;
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < Adc12ChCount; i++)
             {
-                for (int j = 0; j < 8; j++)
+                for (int j = 0; j < NumPoint; j++)
                 {
                     _calibreMin[i, j] = BitConverter.ToUInt16(calibreRms, offset);
                     offset += 2;
                 }
             }
 
-            size = AfchSize;
+            size = Adc12ChCount * 2;
             calibreRms = new byte[size];
             remainignBytes = 0;
             while (remainignBytes < size)
@@ -1363,7 +1362,7 @@ namespace MELRATIA
         public void ReadCalibreData()
         {
             byte[] temp = new byte[512];
-            int size = AfchSize;
+            int size = Adc12ChCount * 2;
             byte[] middleLines = new byte[size];
 
             int remainignBytes = 0;
@@ -1389,7 +1388,7 @@ namespace MELRATIA
                 _middleLine[i] = BitConverter.ToUInt16(middleLines, i * 2);
             }
 
-            size = Adc12ChCount * 8 * 2;
+            size = Adc12ChCount * NumPoint * 2;
             byte[] calibreRms = new byte[size];
             remainignBytes = 0;
             while (remainignBytes < size)
@@ -1405,16 +1404,16 @@ namespace MELRATIA
             }
 
             int offset = 0;
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < Adc12ChCount; i++)
             {
-                for (int j = 0; j < 8; j++)
+                for (int j = 0; j < NumPoint; j++)
                 {
                     _calibreRms[i, j] = BitConverter.ToUInt16(calibreRms, offset);
                     offset += 2;
                 }
             }
 
-            size = Adc12ChCount * 8 * 2;
+            size = Adc12ChCount * NumPoint * 2;
             calibreRms = new byte[size];
             remainignBytes = 0;
             while (remainignBytes < size)
@@ -1430,16 +1429,16 @@ namespace MELRATIA
             }
 
             offset = 0;
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < Adc12ChCount; i++)
             {
-                for (int j = 0; j < 8; j++)
+                for (int j = 0; j < NumPoint; j++)
                 {
                     _calibreMax[i, j] = BitConverter.ToUInt16(calibreRms, offset);
                     offset += 2;
                 }
             }
 
-            size = Adc12ChCount * 8 * 2;
+            size = Adc12ChCount * NumPoint * 2;
             calibreRms = new byte[size];
             remainignBytes = 0;
             while (remainignBytes < size)
@@ -1455,16 +1454,16 @@ namespace MELRATIA
             }
 
             offset = 0;
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < Adc12ChCount; i++)
             {
-                for (int j = 0; j < 8; j++)
+                for (int j = 0; j < NumPoint; j++)
                 {
                     _calibreMin[i, j] = BitConverter.ToUInt16(calibreRms, offset);
                     offset += 2;
                 }
             }
 
-            size = AfchSize;
+            size = Adc12ChCount * 2;
             calibreRms = new byte[size];
             remainignBytes = 0;
             while (remainignBytes < size)
@@ -1569,7 +1568,7 @@ namespace MELRATIA
             ExcelDocument doc = new ExcelDocument {CodePage = System.Globalization.CultureInfo.CurrentCulture.TextInfo.ANSICodePage};
 
             const int chCount = 2;
-            ushort[,] chValues = new ushort[chCount, 2048];
+            ushort[,] chValues = new ushort[chCount, Adc12BufSize];
 
             int cnt = 0;
             for (int ch = 0; ch < chCount; ch++)
