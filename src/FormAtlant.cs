@@ -263,8 +263,8 @@ namespace MELRATIA
             TraceMsg("Types = " + header.Types + strTypes);
             // Range and Parameter index the name tables directly, so a value past 1 or 2
             // respectively throws IndexOutOfRangeException.
-            TraceMsg("Freq range = " + header.Range + "(" + _frTypesStr[(int)header.Range] + ")");
-            TraceMsg("Parameter = " + header.Parameter + "(" + _parTypesStr[(int)header.Parameter] + ")");
+            TraceMsg("Freq range = " + header.Range + "(" + _frTypesStr[header.Range] + ")");
+            TraceMsg("Parameter = " + header.Parameter + "(" + _parTypesStr[header.Parameter] + ")");
             TraceMsg("Duration, sec = " + header.Duration);
             TraceMsg("Coef = " + header.Coef);
             TraceMsg("AdcCount = " + header.AdcCount);
@@ -457,7 +457,6 @@ namespace MELRATIA
 
             ushort nBlockCount = 0;
             ushort nBlockSize = 0;
-            int nMeasureSize = _measureSize;
 
             if (_device.StartRead())
             {
@@ -502,7 +501,7 @@ namespace MELRATIA
                                 // The copy is clamped so index never passes _measureSize, even
                                 // when the last block carries more bytes than the measurement
                                 // still needs.
-                                int lenToCopy = nMeasureSize - index > measLen ? measLen : nMeasureSize - index;
+                                int lenToCopy = _measureSize - index > measLen ? measLen : _measureSize - index;
                                 for (int j = 0; j < lenToCopy; j++)
                                 {
                                     _dataBytes[index] = outBytes[j + toCopyOffset];
@@ -521,7 +520,7 @@ namespace MELRATIA
                     // ConvertData runs only when exactly _measureSize bytes were gathered; a read
                     // error, a device that is silent for some block, or too few blocks leaves
                     // index short and nothing is decoded.
-                    if (index == nMeasureSize)
+                    if (index == _measureSize)
                         ConvertData(_dataBytes);
 
                 }

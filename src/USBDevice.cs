@@ -245,10 +245,9 @@ namespace MELRATIA
 
             for (int i = 0; i < len; i++)
             {
-                UInt16 msb = ((UInt16)(crc & 0x8000)) != 0 ? (UInt16)1 : (UInt16)0;
+                UInt16 msb = (crc & 0x8000) != 0 ? (UInt16)1 : (UInt16)0;
                 crc = (UInt16)(((crc & 0x7fff) << 1) | msb);
-                UInt16 val = ((UInt16)buf[i]);
-                crc = (UInt16)(crc ^ val);
+                crc = (UInt16)(crc ^ buf[i]);
             }
 
             return crc;
@@ -260,10 +259,9 @@ namespace MELRATIA
 
             for (int i = 0; i < len; i++)
             {
-                UInt16 msb = ((UInt16)(crc & 0x8000)) != 0 ? (UInt16)1 : (UInt16)0;
+                UInt16 msb = (crc & 0x8000) != 0 ? (UInt16)1 : (UInt16)0;
                 crc = (UInt16)(((crc & 0x7fff) << 1) | msb);
-                UInt16 val = ((UInt16)buf[i + startIndex]);
-                crc = (UInt16)(crc ^ val);
+                crc = (UInt16)(crc ^ buf[i + startIndex]);
             }
 
             return crc;
@@ -399,25 +397,25 @@ namespace MELRATIA
                 return false;
 
             UInt32 temp = BitConverter.ToUInt32(receiveBuffer, 11);
-            infoDev.DevType = (UInt32)(receiveBuffer[3])
-                            | (UInt32)(((UInt32)receiveBuffer[4]) << 8)
-                            | (UInt32)(((UInt32)receiveBuffer[5]) << 16)
-                            | (UInt32)(((UInt32)receiveBuffer[6]) << 24);
+            infoDev.DevType = receiveBuffer[3]
+                            | ((UInt32)receiveBuffer[4] << 8)
+                            | ((UInt32)receiveBuffer[5] << 16)
+                            | ((UInt32)receiveBuffer[6] << 24);
 
-            infoDev.DevNumber = (UInt32)(receiveBuffer[7])
-                                | (UInt32)(((UInt32)receiveBuffer[8]) << 8)
-                                | (UInt32)(((UInt32)receiveBuffer[9]) << 16)
-                                | (UInt32)(((UInt32)receiveBuffer[10]) << 24);
+            infoDev.DevNumber = receiveBuffer[7]
+                                | ((UInt32)receiveBuffer[8] << 8)
+                                | ((UInt32)receiveBuffer[9] << 16)
+                                | ((UInt32)receiveBuffer[10] << 24);
 
             // The combined version packs two numbers in decimal. For example, 1203 gives
             // DevVersion 12 and BoardVersion 3.
-            infoDev.BoardVersion = (UInt32)(temp % 100);
-            infoDev.DevVersion = (UInt32)(temp / 100);
+            infoDev.BoardVersion = temp % 100;
+            infoDev.DevVersion = temp / 100;
 
-            infoDev.ProtokolVer = (UInt32)(receiveBuffer[15])
-                                | (UInt32)(((UInt32)receiveBuffer[16]) << 8)
-                                | (UInt32)(((UInt32)receiveBuffer[17]) << 16)
-                                | (UInt32)(((UInt32)receiveBuffer[18]) << 24);
+            infoDev.ProtokolVer = receiveBuffer[15]
+                                | ((UInt32)receiveBuffer[16] << 8)
+                                | ((UInt32)receiveBuffer[17] << 16)
+                                | ((UInt32)receiveBuffer[18] << 24);
 
             return true;
         }
@@ -872,8 +870,7 @@ namespace MELRATIA
                 {
                 } while (_usb.Read(temp, 0, size) != size);
 
-                InfoAfch info ;
-                info = new InfoAfch();
+                InfoAfch info = new InfoAfch();
 
                 info.freq = BitConverter.ToSingle(temp, 0);
                 info.dac = BitConverter.ToSingle(temp, 4);
