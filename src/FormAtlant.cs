@@ -235,7 +235,7 @@ namespace MELRATIA
             if (header.Types > 0)
             {
                 strTypes = " (";
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < (int)eDataType.Count_DataType; i++)
                 {
                     if ((header.Types & (1 << i)) != 0)
                         strTypes += _dataTypesStr[i] + " ";
@@ -253,7 +253,7 @@ namespace MELRATIA
             header.AdcCount = BitConverter.ToUInt16(headerDataBytes, 16);
             header.SpectrCount = BitConverter.ToUInt16(headerDataBytes, 16 + 2);
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < (int)eDataType.Count_DataType; i++)
             {
                 header.CRC[i] = BitConverter.ToUInt16(headerDataBytes, 56 + i * 2);
             }
@@ -279,7 +279,7 @@ namespace MELRATIA
             // Data parts follow the 64-byte header in eDataType order.
             int offsetToData = 64;
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < (int)eDataType.Count_DataType; i++)
             {
                 if ((header.Types & (1 << i)) != 0)
                 {
@@ -403,7 +403,7 @@ namespace MELRATIA
                                 if (measInfo.Types > 0)
                                 {
                                     strTypes = " (";
-                                    for (int j = 0; j < 4; j++)
+                                    for (int j = 0; j < (int)eDataType.Count_DataType; j++)
                                     {
                                         if ((measInfo.Types & (1 << j)) != 0)
                                             strTypes += _dataTypesStr[j] + " ";
