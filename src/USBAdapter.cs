@@ -84,14 +84,14 @@ namespace MELRATIA
 
 				private Int32 SendCommandUSB(byte[] Buf, int count)
 					{
-						Int32 seebyte = 0;
+						Int32 transferred = 0;
 						// A non-zero driver result is reported as 0 bytes written; Write returns
 						// this value and adds no error message.
-						if (VCUSBWrite(Buf, count, out seebyte, _writeTimeout) != 0)
+						if (VCUSBWrite(Buf, count, out transferred, _writeTimeout) != 0)
 							{
-								seebyte = 0;
+								transferred = 0;
 							}
-						return seebyte;
+						return transferred;
 					}
 
 				public int Write(byte[] buffer, int offset, int count)
@@ -168,17 +168,17 @@ namespace MELRATIA
 									ErrorList.Add("Invalid buffer size!");
 									return 0;
 								}
-							Int32 seebyte = 0;
+							Int32 transferred = 0;
 							byte[] readBuffer = new byte[count];
 							// A non-zero driver result counts as a failed read and returns 0, with
 							// no message added to the error list.
-							if (VCUSBRead(readBuffer, count, out seebyte, _readTimeout) == 0)
+							if (VCUSBRead(readBuffer, count, out transferred, _readTimeout) == 0)
 								{
 									// Copies only the byte count the driver reported, not count,
 									// so bytes past that in the caller's buffer are left
 									// untouched.
-									Array.Copy(readBuffer, 0, buffer, offset, seebyte);
-									return seebyte;
+									Array.Copy(readBuffer, 0, buffer, offset, transferred);
+									return transferred;
 								}
 							return 0;
       				}

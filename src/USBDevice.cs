@@ -636,19 +636,19 @@ namespace MELRATIA
             int size = Adc12BufSize;
             byte[] data = new byte[size];
             byte[] temp = new byte[512];
-            int remainignBytes = 0;
+            int receivedBytes = 0;
             int receCnt;
 
-            while (remainignBytes < size)
+            while (receivedBytes < size)
             {
-                int needReadBytes = size - remainignBytes > 512 ? 512 : size - remainignBytes;
+                int needReadBytes = size - receivedBytes > 512 ? 512 : size - receivedBytes;
                 receCnt = 0;
                 while (receCnt != needReadBytes)
                 {
                     receCnt = _usb.Read(temp, 0, needReadBytes);
                 }
-                Array.Copy(temp, 0, data, remainignBytes, needReadBytes);
-                remainignBytes += receCnt;
+                Array.Copy(temp, 0, data, receivedBytes, needReadBytes);
+                receivedBytes += receCnt;
             }
 
             ExportDataToExcel(data);
@@ -906,19 +906,19 @@ namespace MELRATIA
             byte[] temp = new byte[512];
             int size = list.Count * 192;
             byte[] data = new byte[size];
-            int remainignBytes = 0;
+            int receivedBytes = 0;
             int receCnt;
 
-            while (remainignBytes < size)
+            while (receivedBytes < size)
             {
-                int needReadBytes = size - remainignBytes > 512 ? 512 : size - remainignBytes;
+                int needReadBytes = size - receivedBytes > 512 ? 512 : size - receivedBytes;
                 receCnt = 0;
                 while (receCnt != needReadBytes)
                 {
                     receCnt = _usb.Read(temp, 0, needReadBytes);
                 }
-                Array.Copy(temp, 0, data, remainignBytes, needReadBytes);
-                remainignBytes += receCnt;
+                Array.Copy(temp, 0, data, receivedBytes, needReadBytes);
+                receivedBytes += receCnt;
             }
 
             FormInfoStr(data, list);
@@ -932,19 +932,19 @@ namespace MELRATIA
             int size = 1536;
             byte[] data = new byte[size];
             byte[] temp = new byte[512];
-            int remainignBytes = 0;
+            int receivedBytes = 0;
             int receCnt;
 
-            while (remainignBytes < size)
+            while (receivedBytes < size)
             {
-                int needReadBytes = size - remainignBytes > 512 ? 512 : size - remainignBytes;
+                int needReadBytes = size - receivedBytes > 512 ? 512 : size - receivedBytes;
                 receCnt = 0;
                 while (receCnt != needReadBytes)
                 {
                      receCnt = _usb.Read(temp, 0, needReadBytes);
                 }
-                Array.Copy(temp, 0, data, remainignBytes, needReadBytes);
-                remainignBytes += receCnt;
+                Array.Copy(temp, 0, data, receivedBytes, needReadBytes);
+                receivedBytes += receCnt;
             }
 
             FormInfoStr(data);
@@ -959,7 +959,7 @@ namespace MELRATIA
             int size = 1536;
             byte[] data = new byte[size];
             byte[] temp = new byte[512];
-            int remainignBytes = 0;
+            int receivedBytes = 0;
             int receCnt = 0;
 
             bool actionStart = true;
@@ -983,22 +983,22 @@ namespace MELRATIA
 
             // The first frame without the "INFO" marker already carries data, so it is taken as
             // the first 512-byte chunk. Any other length ends the method with no file written.
-            int needReadBytes = size - remainignBytes > 512 ? 512 : size - remainignBytes;
+            int needReadBytes = size - receivedBytes > 512 ? 512 : size - receivedBytes;
             if (receCnt != needReadBytes)
                 return;
-            Array.Copy(temp, 0, data, remainignBytes, needReadBytes);
-            remainignBytes += receCnt;
+            Array.Copy(temp, 0, data, receivedBytes, needReadBytes);
+            receivedBytes += receCnt;
 
-            while (remainignBytes < size)
+            while (receivedBytes < size)
             {
-                needReadBytes = size - remainignBytes > 512 ? 512 : size - remainignBytes;
+                needReadBytes = size - receivedBytes > 512 ? 512 : size - receivedBytes;
                 receCnt = 0;
                 while (receCnt != needReadBytes)
                 {
                     receCnt = _usb.Read(temp, 0, needReadBytes);
                 }
-                Array.Copy(temp, 0, data, remainignBytes, needReadBytes);
-                remainignBytes += receCnt;
+                Array.Copy(temp, 0, data, receivedBytes, needReadBytes);
+                receivedBytes += receCnt;
             }
 
             FormInfoStr(data);
@@ -1012,19 +1012,19 @@ namespace MELRATIA
             int size = 576;
             byte[] data = new byte[size];
             byte[] temp = new byte[512];
-            int remainignBytes = 0;
+            int receivedBytes = 0;
             int receCnt;
 
-            while (remainignBytes < size)
+            while (receivedBytes < size)
             {
-                int needReadBytes = size - remainignBytes > 512 ? 512 : size - remainignBytes;
+                int needReadBytes = size - receivedBytes > 512 ? 512 : size - receivedBytes;
                 receCnt = 0;
                 while (receCnt != needReadBytes)
                 {
                     receCnt = _usb.Read(temp, 0, needReadBytes);
                 }
-                Array.Copy(temp, 0, data, remainignBytes, needReadBytes);
-                remainignBytes += receCnt;
+                Array.Copy(temp, 0, data, receivedBytes, needReadBytes);
+                receivedBytes += receCnt;
             }
 
             FormInfoS_Str(data);
@@ -1258,17 +1258,17 @@ namespace MELRATIA
             // put data into the wrong table. 8 channels x 8 points x 2 bytes = 128.
             size = Adc12ChCount * NumPoint * 2;
             byte[] calibreRms = new byte[size];
-            int remainignBytes = 0;
-            while (remainignBytes < size)
+            int receivedBytes = 0;
+            while (receivedBytes < size)
             {
-                int needReadBytes = size - remainignBytes > 512 ? 512 : size - remainignBytes;
+                int needReadBytes = size - receivedBytes > 512 ? 512 : size - receivedBytes;
                 receCnt = 0;
                 while (receCnt != needReadBytes)
                 {
                     receCnt = _usb.Read(temp, 0, needReadBytes);
                 }
-                Array.Copy(temp, 0, calibreRms, remainignBytes, needReadBytes);
-                remainignBytes += receCnt;
+                Array.Copy(temp, 0, calibreRms, receivedBytes, needReadBytes);
+                receivedBytes += receCnt;
             }
 
             int offset = 0;
@@ -1283,17 +1283,17 @@ namespace MELRATIA
 
             size = Adc12ChCount * NumPoint * 2;
             calibreRms = new byte[size];
-            remainignBytes = 0;
-            while (remainignBytes < size)
+            receivedBytes = 0;
+            while (receivedBytes < size)
             {
-                int needReadBytes = size - remainignBytes > 512 ? 512 : size - remainignBytes;
+                int needReadBytes = size - receivedBytes > 512 ? 512 : size - receivedBytes;
                 receCnt = 0;
                 while (receCnt != needReadBytes)
                 {
                     receCnt = _usb.Read(temp, 0, needReadBytes);
                 }
-                Array.Copy(temp, 0, calibreRms, remainignBytes, needReadBytes);
-                remainignBytes += receCnt;
+                Array.Copy(temp, 0, calibreRms, receivedBytes, needReadBytes);
+                receivedBytes += receCnt;
             }
 
             offset = 0;
@@ -1308,17 +1308,17 @@ namespace MELRATIA
 
             size = Adc12ChCount * NumPoint * 2;
             calibreRms = new byte[size];
-            remainignBytes = 0;
-            while (remainignBytes < size)
+            receivedBytes = 0;
+            while (receivedBytes < size)
             {
-                int needReadBytes = size - remainignBytes > 512 ? 512 : size - remainignBytes;
+                int needReadBytes = size - receivedBytes > 512 ? 512 : size - receivedBytes;
                 receCnt = 0;
                 while (receCnt != needReadBytes)
                 {
                     receCnt = _usb.Read(temp, 0, needReadBytes);
                 }
-                Array.Copy(temp, 0, calibreRms, remainignBytes, needReadBytes);
-                remainignBytes += receCnt;
+                Array.Copy(temp, 0, calibreRms, receivedBytes, needReadBytes);
+                receivedBytes += receCnt;
             }
 
             offset = 0;
@@ -1333,17 +1333,17 @@ namespace MELRATIA
 
             size = Adc12ChCount * 2;
             calibreRms = new byte[size];
-            remainignBytes = 0;
-            while (remainignBytes < size)
+            receivedBytes = 0;
+            while (receivedBytes < size)
             {
-                int needReadBytes = size - remainignBytes > 512 ? 512 : size - remainignBytes;
+                int needReadBytes = size - receivedBytes > 512 ? 512 : size - receivedBytes;
                 receCnt = 0;
                 while (receCnt != needReadBytes)
                 {
                     receCnt = _usb.Read(temp, 0, needReadBytes);
                 }
-                Array.Copy(temp, 0, calibreRms, remainignBytes, needReadBytes);
-                remainignBytes += receCnt;
+                Array.Copy(temp, 0, calibreRms, receivedBytes, needReadBytes);
+                receivedBytes += receCnt;
             }
 
             for (int i = 0; i < Adc12ChCount; i++)
@@ -1362,22 +1362,22 @@ namespace MELRATIA
             int size = Adc12ChCount * 2;
             byte[] middleLines = new byte[size];
 
-            int remainignBytes = 0;
+            int receivedBytes = 0;
             int receCnt;
 
-            while (remainignBytes < size)
+            while (receivedBytes < size)
             {
                 // Each chunk is at most 512 bytes. The inner loop repeats the read until a single
                 // call returns exactly the chunk size, so a short read is dropped and read again,
                 // not appended.
-                int needReadBytes = size - remainignBytes > 512 ? 512 : size - remainignBytes;
+                int needReadBytes = size - receivedBytes > 512 ? 512 : size - receivedBytes;
                 receCnt = 0;
                 while (receCnt != needReadBytes)
                 {
                     receCnt = _usb.Read(temp, 0, needReadBytes);
                 }
-                Array.Copy(temp, 0, middleLines, remainignBytes, needReadBytes);
-                remainignBytes += receCnt;
+                Array.Copy(temp, 0, middleLines, receivedBytes, needReadBytes);
+                receivedBytes += receCnt;
             }
 
             for (int i = 0; i < Adc12ChCount; i++)
@@ -1387,17 +1387,17 @@ namespace MELRATIA
 
             size = Adc12ChCount * NumPoint * 2;
             byte[] calibreRms = new byte[size];
-            remainignBytes = 0;
-            while (remainignBytes < size)
+            receivedBytes = 0;
+            while (receivedBytes < size)
             {
-                int needReadBytes = size - remainignBytes > 512 ? 512 : size - remainignBytes;
+                int needReadBytes = size - receivedBytes > 512 ? 512 : size - receivedBytes;
                 receCnt = 0;
                 while (receCnt != needReadBytes)
                 {
                     receCnt = _usb.Read(temp, 0, needReadBytes);
                 }
-                Array.Copy(temp, 0, calibreRms, remainignBytes, needReadBytes);
-                remainignBytes += receCnt;
+                Array.Copy(temp, 0, calibreRms, receivedBytes, needReadBytes);
+                receivedBytes += receCnt;
             }
 
             int offset = 0;
@@ -1412,17 +1412,17 @@ namespace MELRATIA
 
             size = Adc12ChCount * NumPoint * 2;
             calibreRms = new byte[size];
-            remainignBytes = 0;
-            while (remainignBytes < size)
+            receivedBytes = 0;
+            while (receivedBytes < size)
             {
-                int needReadBytes = size - remainignBytes > 512 ? 512 : size - remainignBytes;
+                int needReadBytes = size - receivedBytes > 512 ? 512 : size - receivedBytes;
                 receCnt = 0;
                 while (receCnt != needReadBytes)
                 {
                     receCnt = _usb.Read(temp, 0, needReadBytes);
                 }
-                Array.Copy(temp, 0, calibreRms, remainignBytes, needReadBytes);
-                remainignBytes += receCnt;
+                Array.Copy(temp, 0, calibreRms, receivedBytes, needReadBytes);
+                receivedBytes += receCnt;
             }
 
             offset = 0;
@@ -1437,17 +1437,17 @@ namespace MELRATIA
 
             size = Adc12ChCount * NumPoint * 2;
             calibreRms = new byte[size];
-            remainignBytes = 0;
-            while (remainignBytes < size)
+            receivedBytes = 0;
+            while (receivedBytes < size)
             {
-                int needReadBytes = size - remainignBytes > 512 ? 512 : size - remainignBytes;
+                int needReadBytes = size - receivedBytes > 512 ? 512 : size - receivedBytes;
                 receCnt = 0;
                 while (receCnt != needReadBytes)
                 {
                     receCnt = _usb.Read(temp, 0, needReadBytes);
                 }
-                Array.Copy(temp, 0, calibreRms, remainignBytes, needReadBytes);
-                remainignBytes += receCnt;
+                Array.Copy(temp, 0, calibreRms, receivedBytes, needReadBytes);
+                receivedBytes += receCnt;
             }
 
             offset = 0;
@@ -1462,17 +1462,17 @@ namespace MELRATIA
 
             size = Adc12ChCount * 2;
             calibreRms = new byte[size];
-            remainignBytes = 0;
-            while (remainignBytes < size)
+            receivedBytes = 0;
+            while (receivedBytes < size)
             {
-                int needReadBytes = size - remainignBytes > 512 ? 512 : size - remainignBytes;
+                int needReadBytes = size - receivedBytes > 512 ? 512 : size - receivedBytes;
                 receCnt = 0;
                 while (receCnt != needReadBytes)
                 {
                     receCnt = _usb.Read(temp, 0, needReadBytes);
                 }
-                Array.Copy(temp, 0, calibreRms, remainignBytes, needReadBytes);
-                remainignBytes += receCnt;
+                Array.Copy(temp, 0, calibreRms, receivedBytes, needReadBytes);
+                receivedBytes += receCnt;
             }
 
             for (int i = 0; i < Adc12ChCount; i++)
@@ -1585,19 +1585,19 @@ namespace MELRATIA
             int count = Adc12BufSize * 2 * 2;
             byte[] data = new byte[count];
             byte[] temp = new byte[512];
-            int remainignBytes = 0;
+            int receivedBytes = 0;
             int receCnt;
 
-            while (remainignBytes < count)
+            while (receivedBytes < count)
             {
-                int needReadBytes = count - remainignBytes > 512 ? 512 : count - remainignBytes;
+                int needReadBytes = count - receivedBytes > 512 ? 512 : count - receivedBytes;
                 receCnt = 0;
                 while (receCnt != needReadBytes)
                 {
                     receCnt = _usb.Read(temp, 0, needReadBytes);
                 }
-                Array.Copy(temp, 0, data, remainignBytes, needReadBytes);
-                remainignBytes += receCnt;
+                Array.Copy(temp, 0, data, receivedBytes, needReadBytes);
+                receivedBytes += receCnt;
             }
 
             SignalFormInfoToFile(data, desc);
@@ -1667,19 +1667,19 @@ namespace MELRATIA
             int count = Adc12BufSize * 2 * 2;
             byte[] data = new byte[count];
             byte[] temp = new byte[512];
-            int remainignBytes = 0;
+            int receivedBytes = 0;
             int receCnt;
 
-            while (remainignBytes < count)
+            while (receivedBytes < count)
             {
-                int needReadBytes = count - remainignBytes > 512 ? 512 : count - remainignBytes;
+                int needReadBytes = count - receivedBytes > 512 ? 512 : count - receivedBytes;
                 receCnt = 0;
                 while (receCnt != needReadBytes)
                 {
                     receCnt = _usb.Read(temp, 0, needReadBytes);
                 }
-                Array.Copy(temp, 0, data, remainignBytes, needReadBytes);
-                remainignBytes += receCnt;
+                Array.Copy(temp, 0, data, receivedBytes, needReadBytes);
+                receivedBytes += receCnt;
             }
 
             ushort max = 0;
@@ -1688,11 +1688,11 @@ namespace MELRATIA
             int cnt = 0;
             for (int i = 0; i < Adc12BufSize; i++)
             {
-                ushort temper = BitConverter.ToUInt16(data, cnt);
-                if (max < temper)
-                    max = temper;
-                if (min > temper)
-                    min = temper;
+                ushort sample = BitConverter.ToUInt16(data, cnt);
+                if (max < sample)
+                    max = sample;
+                if (min > sample)
+                    min = sample;
                 cnt += 2;
             }
 

@@ -44,15 +44,15 @@ namespace MELRATIA
             PackageCount = package[4];
             DataType = (TypeUsbData)package[5];
             // Payload length, little-endian; e.g. bytes 0x05 0x01 give 261.
-            ushort tmpInt = (ushort)(package[6] + (package[7] << 8));
+            ushort lenData = (ushort)(package[6] + (package[7] << 8));
             int index = 8;
             // Length must fit between the header and the CRC, otherwise the copy would run into or
             // past the checksum.
-            if (tmpInt > package.Length - 2 - index)
+            if (lenData > package.Length - 2 - index)
             {
                 return;
             }
-            for (ushort tmp = 0; tmp < tmpInt; tmp++)
+            for (ushort tmp = 0; tmp < lenData; tmp++)
             {
                 DataPackage.Add(package[index]);
                 index++;
