@@ -491,8 +491,8 @@ namespace MELRATIA
                             {
                                 // The first block gives up 33 bytes of its size and later blocks
                                 // 7, so per-block payload is nBlockSize minus that overhead; with
-                                // a block size of 519 that is 486 bytes from the first block and
-                                // 512 from each later one.
+                                // the 512-byte blocks that ReadBlockData reads that is 479 bytes
+                                // from the first block and 505 from each later one.
                                 int measLen = nBlockSize - ((i == 1) ? 33 : 7);
                                 // Payload starts after 31 header bytes in the first block and
                                 // after 5 in later ones; these offsets must stay paired with the
